@@ -1,11 +1,9 @@
-using LanroLia.Common.Command.Function;
 using LanroLia.Core.Command.Executors;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Models;
 using System;
 using System.Runtime.CompilerServices;
 using LanroLia.Common.Command;
 using LanroLia.Common.DTO;
-using LanroLia.Platform.Plugin.UpdateManager.Exceptions;
 using LanroLia.Common.Log.Extensions;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Common;
 using LanroLia.Common.Log;

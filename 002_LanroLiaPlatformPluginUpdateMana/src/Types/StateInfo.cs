@@ -49,9 +49,9 @@ public class StateInfo
         {
             var oldState = UpdaterStateMapper.From(_updaterState);
 
-            // While the migration file exists, Success is reported as Failed with a reboot notice,
+            // While the migration file exists, Ready is reported as Failed with a reboot notice,
             // so the page tells the user to reload instead of showing a finished update.
-            if (File.Exists(MIGRATE_TO_PI_NAMES_FILE) && oldState == DtoUpdaterState.Success)
+            if (File.Exists(MIGRATE_TO_PI_NAMES_FILE) && oldState == DtoUpdaterState.Ready)
             {
                 _logger.Debug($"Special case for an update from 1.3 to 1.4. Return 'Failed' state with error message about reboot");
                 return new DtoStateInfo

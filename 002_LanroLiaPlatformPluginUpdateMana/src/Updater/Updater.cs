@@ -52,7 +52,7 @@ internal class Updater
         _progress = new DtoUpdateProgress
         {
             PercentComplete = 0,
-            State = DtoProgressState.Idle
+            State = DtoProgressState.Complete
         };
     }
 
@@ -133,7 +133,7 @@ internal class Updater
                 // Progress starts at 5, the loop spreads 90 across origins, and finally forces
                 // 100, giving 5 + 90 + 5.
                 _progress.PercentComplete = 5;
-                _progress.State = DtoProgressState.Installing;
+                _progress.State = DtoProgressState.InProgress;
             }
 
             _logger.Info("UpdatePackages is called.");
@@ -261,7 +261,7 @@ internal class Updater
             lock (_progressLock)
             {
                 _progress.PercentComplete = 100;
-                _progress.State = DtoProgressState.Idle;
+                _progress.State = DtoProgressState.Complete;
             }
         }
     }

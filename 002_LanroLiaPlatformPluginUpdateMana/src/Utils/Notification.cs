@@ -9,7 +9,7 @@ using LanroLia.Platform.Plugin.UpdateManager.Updater.Types;
 
 namespace LanroLia.Platform.Plugin.UpdateManager.Utils;
 
-public class Notification
+internal class Notification
 {
     private HttpClient _httpClient;
     public HttpClient RequestClient => _httpClient;

@@ -22,7 +22,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
         public const string UpdatePackagesTaskId = "ff21a594-03c0-40b6-9b00-5a5334f2bd36";
 
         private readonly UpdateManagerManagementComponent _updateManagerAdapter;
-        private readonly Common.Task.ITaskManager _taskManager;
+        private readonly LanroLia.Common.Task.ITaskManager _taskManager;
 
         public TaskService(IPlatform platform, UpdateManagerManagementComponent adapterInstance) : base(platform)
         {

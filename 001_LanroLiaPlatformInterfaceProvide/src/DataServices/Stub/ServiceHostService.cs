@@ -1,7 +1,6 @@
 using NLog;
 using LanroLia.Common;
 using LanroLia.Common.Appliance;
-using LanroLia.Common.Configuration;
 using LanroLia.Common.Data.Model;
 using LanroLia.Common.Data.Model.Mapper;
 using LanroLia.Common.DTO.Appliance;
@@ -9,7 +8,6 @@ using LanroLia.Common.InterfaceProvider.Rest.Components;
 using LanroLia.Common.InterfaceProvider.Rest.DataServices;
 using LanroLia.Common.Log;
 using LanroLia.Common.Services;
-using LanroLia.DTO.ProviderKeys;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Components;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Models;
 using LanroLia.Utils;

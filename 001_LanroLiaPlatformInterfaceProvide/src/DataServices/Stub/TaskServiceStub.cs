@@ -2,7 +2,6 @@ using LanroLia.Common;
 using LanroLia.Common.Command;
 using LanroLia.Common.Data.Model;
 using LanroLia.Common.Data.Model.Platform;
-using LanroLia.Common.Exceptions;
 using LanroLia.Common.InterfaceProvider.Rest.DataServices.Stub;
 using LanroLia.Common.Task;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Components;

@@ -1,4 +1,3 @@
-using LanroLia.Platform.Plugin.UpdateManager.Models.Database.OriginSpec;
 
 namespace LanroLia.Platform.Plugin.UpdateManager.Updater.Types;
 
