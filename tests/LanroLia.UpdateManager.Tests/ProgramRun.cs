@@ -19,6 +19,7 @@ namespace LanroLia.UpdateManager.Tests
         public const string Root = "/tmp/lanrolia-tests";
         public const string RepoDir = Root + "/repo";
         public const string ListFile = "/etc/apt/sources.list.d/lanrolia-tests.list";
+        public const string SeedListFile = "/etc/apt/sources.list.d/lanrolia-tests-seed.list";
         public const string StubLog = "/var/log/lanrolia-stubs.log";
         public const string RebootRequired = "/run/reboot-required";
         public static readonly string SourceLine = $"deb [trusted=yes] file:{RepoDir} ./";
@@ -53,10 +54,13 @@ namespace LanroLia.UpdateManager.Tests
                 + $"&& cd {RepoDir} && dpkg-scanpackages --multiversion . /dev/null > Packages 2>/dev/null");
         }
 
-        /// <summary>Installs that version from the repository, as the appliance had it before the tests.</summary>
+        /// <summary>
+        /// Installs that version from the repository, as the appliance had it before the tests, through
+        /// a list of its own: the plug-in loads versions before it writes its lists.
+        /// </summary>
         public static void Install(string name, string version)
         {
-            File.WriteAllText(ListFile, SourceLine + "\n");
+            File.WriteAllText(SeedListFile, SourceLine + "\n");
             Run($"apt-get update >/dev/null 2>&1; apt-get install -y --allow-downgrades {name}={version} >/dev/null");
         }
 
@@ -89,7 +93,7 @@ namespace LanroLia.UpdateManager.Tests
         /// <summary>Removes the demo packages, the repository, its lists and the reboot marker.</summary>
         public static void Clean()
         {
-            Run("pgrep -x atd >/dev/null && while [ -n \"$(atq)\" ] || pgrep -x apt >/dev/null; do sleep 0.5; done; true");
+            Run("timeout 300 bash -c 'while [ -n \"$(atq)\" ] || pgrep -x apt >/dev/null; do sleep 0.5; done' || true");
             Run($"dpkg --purge lanrolia-demo lanrolia-updater-demo >/dev/null 2>&1; rm -f /etc/apt/sources.list.d/lanrolia-tests*.list "
                 + $"/var/lib/apt/lists/*lanrolia-tests* {RebootRequired}; rm -rf {Root}");
         }
@@ -176,7 +180,7 @@ namespace LanroLia.UpdateManager.Tests
             Plugin.Dispose();
         }
 
-        private static int FreePort()
+        public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -184,5 +188,24 @@ namespace LanroLia.UpdateManager.Tests
             listener.Stop();
             return port;
         }
+    }
+}
+
+namespace LanroLia.UpdateManager.Tests
+{
+    /// <summary>Base of the tests that run the program: a clean machine with demo packages published.</summary>
+    public abstract class HostTest : IDisposable
+    {
+        public const string PostUpdateMarker = Host.Root + "/post-update.done";
+
+        protected HostTest()
+        {
+            Host.Clean();
+            Host.Publish("lanrolia-demo", "1.0.0");
+            Host.Publish("lanrolia-updater-demo", "1.0.0");
+            File.WriteAllText(Host.Root + "/post-update.sh", $"sleep 2\ntouch {PostUpdateMarker}\n");
+        }
+
+        public void Dispose() => Host.Clean();
     }
 }

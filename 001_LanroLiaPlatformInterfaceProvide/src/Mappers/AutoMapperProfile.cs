@@ -1,5 +1,6 @@
 using AutoMapper;
 using LanroLia.DTO;
+using LanroLia.Common.DTO.Appliance;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Models;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Models.Models;
 using LanroLia.Platform.Plugin.UpdateManager.DTO.Packages;
@@ -29,6 +30,13 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Mappers
             CreateMap<DtoOriginPackage, OriginPackageInfo>().ReverseMap();
             CreateMap<DtoPackageVersions, PackageVersions>().ReverseMap();
             CreateMap<UpdatePackagesSettingsModel, DtoUpdatePackagesSettings>();
+
+            // Host settings of the service host API.
+            CreateMap<DtoLogSettings, LogSettings>().ReverseMap();
+            CreateMap<DtoNetworkSettings, HostNetworkSettings>().ReverseMap();
+            CreateMap<DtoTimeZoneSettings, HostTimeZoneSettings>().ReverseMap();
+            CreateMap<DtoServiceHostSettings, ServiceHostSettings>();
+            CreateMap<DtoSaveZipLogs, CollectLogsResult>();
 
             // This open-generic map covers every DtoList<T> to ModelCollection<T> pair through the
             // converter below.
