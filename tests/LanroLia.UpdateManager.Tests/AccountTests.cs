@@ -93,7 +93,7 @@ namespace LanroLia.UpdateManager.Tests
                 Assert.Equal(HttpStatusCode.OK, open.Client.GetAsync("api/v2/status/state").Result.StatusCode);
             }
 
-            using var run = new ProgramRun(settings: s => s["SiteSettings"]["NetworkSettings"]["AuthorizeLocalhost"] = true);
+            using var run = new ProgramRun(settings: s => s["SiteSettings"]["NetworkSettings"]["AuthorizeLocalhost"] = true) { SettleOnDispose = false };
             Assert.Equal(HttpStatusCode.Unauthorized, run.Client.GetAsync("api/v2/status/state").Result.StatusCode);
             Assert.Equal(HttpStatusCode.OK, Send(run, HttpMethod.Get, "api/v2/status/state", Login(run)).StatusCode);
         }

@@ -59,7 +59,7 @@ namespace LanroLia.UpdateManager.Tests
     /// <summary>Keeps the messages that the named loggers write while it lives.</summary>
     public sealed class LogCapture : IDisposable
     {
-        private readonly MemoryTarget _target = new() { Layout = "${message}" };
+        private readonly MemoryTarget _target = new("capture") { Layout = "${message}" };
 
         public LogCapture(string loggerNamePattern)
         {

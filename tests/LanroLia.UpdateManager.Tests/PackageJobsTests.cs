@@ -167,9 +167,9 @@ namespace LanroLia.UpdateManager.Tests
             var check = run.Post("api/v2/updates/check");
 
             Assert.Equal(HttpStatusCode.InternalServerError, list.StatusCode);
-            Assert.Contains(why, list.Content.ReadAsStringAsync().Result);
+            Assert.Equal(why, list.Content.ReadFromJsonAsync<JsonElement>().Result.GetProperty("message").GetString());
             Assert.Equal(HttpStatusCode.BadRequest, check.StatusCode);
-            Assert.Contains(why, check.Content.ReadAsStringAsync().Result);
+            Assert.Equal(why, check.Content.ReadFromJsonAsync<JsonElement>().Result.GetProperty("message").GetString());
         }
     }
 }
