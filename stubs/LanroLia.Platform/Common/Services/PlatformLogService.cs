@@ -10,7 +10,7 @@ namespace LanroLia.Common.Services
     {
         private const string PlatformRulePattern = "*";
 
-        /// <summary>The lowest minimum level among all rules, as its name (e.g. "Info"); "Off" when nothing is enabled.</summary>
+        /// <summary>The lowest minimum level of the platform's own rules, as its name (e.g. "Info"); "Off" when nothing is enabled.</summary>
         public DtoLogSettings GetLogSettings()
         {
             PlatformLogManager.GetDefaultLogger();
@@ -18,7 +18,7 @@ namespace LanroLia.Common.Services
             var lowest = LogLevel.Off;
             if (config != null)
             {
-                foreach (var rule in config.LoggingRules)
+                foreach (var rule in config.LoggingRules.Where(r => r.LoggerNamePattern == PlatformRulePattern))
                 {
                     foreach (var level in rule.Levels)
                     {
