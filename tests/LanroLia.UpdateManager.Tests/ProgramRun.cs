@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using LanroLia.Utils.Linux;
 using System.Net;
 using System.Net.Http.Json;
 using System.Net.Sockets;
@@ -24,23 +25,7 @@ namespace LanroLia.UpdateManager.Tests
         public const string RebootRequired = "/run/reboot-required";
         public static readonly string SourceLine = $"deb [trusted=yes] file:{RepoDir} ./";
 
-        public static string Run(string command)
-        {
-            var info = new ProcessStartInfo("/bin/bash") { RedirectStandardOutput = true, RedirectStandardError = true };
-            info.ArgumentList.Add("-c");
-            info.ArgumentList.Add(command);
-            info.Environment["DEBIAN_FRONTEND"] = "noninteractive";
-            using var process = Process.Start(info);
-            var error = process.StandardError.ReadToEndAsync();
-            var output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            if (process.ExitCode != 0)
-            {
-                throw new InvalidOperationException($"'{command}' exited with {process.ExitCode}: {output}{error.Result}");
-            }
-
-            return output;
-        }
+        public static string Run(string command) => BashHelper.ExecuteBashCommandWithRedirectOutput(command, false, 600);
 
         /// <summary>Builds the package at that version into the repository and indexes it.</summary>
         public static void Publish(string name, string version)

@@ -1,11 +1,11 @@
 // Stand-in for the vendor platform: base class of REST interface providers.
 using System.Net;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using LanroLia.Common.ComponentModel;
 using LanroLia.Common.ComponentModel.InterfaceProvider;
 using LanroLia.Common.InterfaceProvider.Rest.Configuration;
 using LanroLia.Common.Log;
+using LanroLia.Common.Security;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
@@ -115,19 +115,8 @@ namespace LanroLia.Common.InterfaceProvider.Rest
         /// <summary>A self-signed certificate for "localhost", kept in memory only.</summary>
         private static X509Certificate2 CreateSelfSignedCertificate()
         {
-            using var rsa = RSA.Create(2048);
-            var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-
-            var names = new SubjectAlternativeNameBuilder();
-            names.AddDnsName("localhost");
-            names.AddIpAddress(IPAddress.Loopback);
-            request.CertificateExtensions.Add(names.Build());
-            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(false, false, 0, false));
-            request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment, false));
-            request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
-
-            using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
-            return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pkcs12), null);
+            var pfx = OpenSSLHelper.CreateSelfSigned(new SSLCertificateParameters { CommonName = "localhost" }, IPAddress.Loopback, null);
+            return X509CertificateLoader.LoadPkcs12(pfx, null);
         }
     }
 }

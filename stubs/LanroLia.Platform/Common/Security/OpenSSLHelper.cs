@@ -71,7 +71,8 @@ namespace LanroLia.Common.Security
             }
         }
 
-        private static byte[] CreateSelfSigned(SSLCertificateParameters parameters, IPAddress ipAddress, string password)
+        /// <summary>A new self-signed certificate for the subject and IP address, as PKCS#12 bytes.</summary>
+        internal static byte[] CreateSelfSigned(SSLCertificateParameters parameters, IPAddress ipAddress, string password)
         {
             var subject = new X500DistinguishedNameBuilder();
             if (!string.IsNullOrEmpty(parameters.CommonName))
