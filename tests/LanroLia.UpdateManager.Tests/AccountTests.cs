@@ -2,6 +2,9 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
+using LanroLia.Platform.InterfaceProvider.UpdateManager;
+using LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace LanroLia.UpdateManager.Tests
@@ -86,6 +89,18 @@ namespace LanroLia.UpdateManager.Tests
         }
 
         [Fact]
+        public void OnlyAnIssuedTokenIsValid()
+        {
+            using var run = new ProgramRun();
+            var type = typeof(UpdateManagerInterfaceProvider).Assembly.GetType("LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distributed.AuthenticationService");
+            var service = (IAuthenticationService)Activator.CreateInstance(type, run.Platform, new ServiceCollection().BuildServiceProvider(), null);
+
+            Assert.True(service.ValidateToken(Login(run)).IsValid);
+            Assert.False(service.ValidateToken("unknown").IsValid);
+            Assert.False(service.ValidateToken("").IsValid);
+        }
+
+        [Fact]
         public void LocalhostEndpointsNeedTokenOnlyWhenAuthorizeLocalhostIsSet()
         {
             using (var open = new ProgramRun())
@@ -95,6 +110,8 @@ namespace LanroLia.UpdateManager.Tests
 
             using var run = new ProgramRun(settings: s => s["SiteSettings"]["NetworkSettings"]["AuthorizeLocalhost"] = true) { SettleOnDispose = false };
             Assert.Equal(HttpStatusCode.Unauthorized, run.Client.GetAsync("api/v2/status/state").Result.StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, run.Client.GetAsync("api/v2/tasks/unknown").Result.StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, run.Client.PutAsJsonAsync("api/v1/serviceHost/timeZone", new { timeZoneId = "UTC" }).Result.StatusCode);
             Assert.Equal(HttpStatusCode.OK, Send(run, HttpMethod.Get, "api/v2/status/state", Login(run)).StatusCode);
         }
     }

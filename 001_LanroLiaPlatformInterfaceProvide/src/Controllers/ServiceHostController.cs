@@ -76,6 +76,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet("timeZone")]
+        [AuthorizeLocalhost]
         [ProducesResponseType(typeof(HostTimeZoneSettings), 200)]
         [ProducesResponseType(typeof(ErrorModel), 401)]
         public IActionResult GetTimeZoneSettings()
@@ -91,6 +92,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Controllers
         /// <returns></returns>
         [HttpPut]
         [Route("timeZone")]
+        [AuthorizeLocalhost]
         [ProducesResponseType(typeof(string), 200)]
         [ProducesResponseType(typeof(ErrorModel), 400)]
         [ProducesResponseType(typeof(ErrorModel), 401)]

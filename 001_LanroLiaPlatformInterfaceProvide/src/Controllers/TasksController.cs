@@ -26,6 +26,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Controllers
         /// <param name="taskId">Task Id.</param>
         /// <returns>Task Progress calculation result.</returns>
         [HttpGet("{taskId}")]
+        [AuthorizeLocalhost]
         [ProducesResponseType(typeof(TaskModel), 200)]
         [ProducesResponseType(typeof(ErrorModel), 400)]
         [ProducesResponseType(typeof(ErrorModel), 401)]

@@ -40,7 +40,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
 
         public PlatformTokenInfo ValidateToken(string jwtToken)
         {
-            return new PlatformTokenInfo { IsValid = true };
+            return new PlatformTokenInfo { IsValid = !string.IsNullOrWhiteSpace(jwtToken) && _authService.FindUserByToken(jwtToken.Trim()) != null };
         }
 
         public string Login(DtoLoginParams loginParams)

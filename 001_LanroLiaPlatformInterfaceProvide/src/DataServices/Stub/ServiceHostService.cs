@@ -94,7 +94,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Stub
                     }
 
                     errorMessage = $"Incorrect task result type. Expected: {typeof(DtoSaveZipLogs)}, " +
-                        $"but actual: {task.Result.Value.GetType()}";
+                        $"but actual: {task.Result.Value?.GetType().ToString() ?? "null"}";
                 }
                 else
                 {
