@@ -35,6 +35,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager
     {
         private IUpdaterManager _updaterManager;
         private StateInfo _stateInfo;
+        private readonly object _commandLock = new();
 
         public const string PluginUid = "4C4C727B-AAAA-2222-3333-EA0D2A321650";
         public const string PluginName = "UpdateManagerPlugin";
@@ -212,24 +213,29 @@ namespace LanroLia.Platform.Plugin.UpdateManager
 
             try
             {
-                // A repeat request while a check is in progress reports success instead of
-                // starting a second check.
-                if (_stateInfo.UpdaterState == UpdaterState.Checking)
+                // The state is read and set under one lock, shared with UpdatePackages, so of two
+                // requests arriving together only one starts background work.
+                lock (_commandLock)
                 {
-                    Logger.Warn("Check is already running. Returning complete status.");
-                    return DtoOperationResult.Complete(null);
-                }
-                // Refuses while initializing or installing; a Failed or Ready state lets a check
-                // run and may clear an earlier failure.
-                var checkPluginState = this.PluginIsNotReady();
-                if (checkPluginState != null)
-                {
-                    return checkPluginState;
-                }
+                    // A repeat request while a check is in progress reports success instead of
+                    // starting a second check.
+                    if (_stateInfo.UpdaterState == UpdaterState.Checking)
+                    {
+                        Logger.Warn("Check is already running. Returning complete status.");
+                        return DtoOperationResult.Complete(null);
+                    }
+                    // Refuses while initializing or installing; a Failed or Ready state lets a check
+                    // run and may clear an earlier failure.
+                    var checkPluginState = this.PluginIsNotReady();
+                    if (checkPluginState != null)
+                    {
+                        return checkPluginState;
+                    }
 
-                // The state is set before the background task starts, so a request arriving right
-                // after sees Checking and does not start another.
-                _stateInfo.UpdateState(UpdaterState.Checking);
+                    // The state is set before the background task starts, so a request arriving right
+                    // after sees Checking and does not start another.
+                    _stateInfo.UpdateState(UpdaterState.Checking);
+                }
 
                 // Fire-and-forget: the command returns immediately and callers follow the outcome
                 // through GetState and GetProgress.
@@ -292,20 +298,30 @@ namespace LanroLia.Platform.Plugin.UpdateManager
 
             try
             {
-                // This check must come before PluginIsNotReady, which would otherwise reject a
-                // duplicate request as Failed instead of Complete.
-                if (_stateInfo.UpdaterState == UpdaterState.Installing)
+                lock (_commandLock)
                 {
-                    Logger.Info("Update is already running. Returning complete status.");
-                    return DtoOperationResult.Complete(null);
-                }
-                var checkPluginState = this.PluginIsNotReady();
-                if (checkPluginState != null)
-                {
-                    return checkPluginState;
-                }
+                    // This check must come before PluginIsNotReady, which would otherwise reject a
+                    // duplicate request as Failed instead of Complete.
+                    if (_stateInfo.UpdaterState == UpdaterState.Installing)
+                    {
+                        Logger.Info("Update is already running. Returning complete status.");
+                        return DtoOperationResult.Complete(null);
+                    }
+                    var checkPluginState = this.PluginIsNotReady();
+                    if (checkPluginState != null)
+                    {
+                        return checkPluginState;
+                    }
+                    // A running check would set Ready when it ends, in the middle of the install.
+                    if (_stateInfo.UpdaterState == UpdaterState.Checking)
+                    {
+                        string message = $"Operation cannot be performed because the updater is in '{UpdaterState.Checking}' state.";
+                        this.Logger.Error(message);
+                        return DtoOperationResult.Failed(message);
+                    }
 
-                _stateInfo.UpdateState(UpdaterState.Installing);
+                    _stateInfo.UpdateState(UpdaterState.Installing);
+                }
 
                 Task.Run(() => { this.UpdatePackages(settings); });
 

@@ -46,6 +46,7 @@ namespace LanroLia.UpdateManager.Tests
             Assert.Equal(HttpStatusCode.OK, run.Post("api/v2/updates/check").StatusCode);
             Assert.Equal("Checking", run.State());
             Assert.Equal(HttpStatusCode.OK, run.Post("api/v2/updates/check").StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, run.Post("api/v2/updates/install", Install("demo", "lanrolia-demo")).StatusCode);
             var task = run.Get(CheckTaskId);
             Assert.Equal(("Running", 50), (task.GetProperty("state").GetString(), task.GetProperty("progress").GetProperty("percentComplete").GetInt32()));
             Assert.True(run.WaitForState("Done"));

@@ -1,8 +1,12 @@
 using LanroLia.Platform.Plugin.UpdateManager.Helpers;
+using LanroLia.Platform.Plugin.UpdateManager.Helpers.Logging;
 using LanroLia.Platform.Plugin.UpdateManager.Updater;
 using LanroLia.Platform.Plugin.UpdateManager.Updater.Types;
 using LanroLia.Platform.Plugin.UpdateManager.Validators;
 using LanroLia.Utils.Linux;
+using Microsoft.Extensions.Configuration;
+using NLog;
+using NLog.Targets;
 using Xunit;
 
 namespace LanroLia.UpdateManager.Tests
@@ -37,6 +41,22 @@ namespace LanroLia.UpdateManager.Tests
 
             validator.ValidateAptUpdateOutput("Hit:1 http://localhost:8080/debian stable InRelease\nErr:2 file:/tmp/lanrolia-repo ./ Packages\nErr:3 http://localhost:9999/other stable InRelease");
             Assert.Throws<BashExecuteCommandException>(() => validator.ValidateAptUpdateOutput("Err:1 http://localhost:8080/debian stable InRelease\n  Connection failed"));
+        }
+
+        [Fact]
+        public void BashLogFactoryAddsTheBashTargetWhenOnlyEnableLogsIsSet()
+        {
+            var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Log:bash:EnableLogs"] = "true" }).Build();
+
+            new BashLogFactory(config).InitLogger();
+
+            var target = LogManager.Configuration.FindTargetByName<FileTarget>("bash_client");
+            foreach (var rule in LogManager.Configuration.LoggingRules.Where(r => r.Targets.Contains(target)).ToList())
+            {
+                LogManager.Configuration.LoggingRules.Remove(rule);
+            }
+            LogManager.Configuration.RemoveTarget("bash_client");
+            Assert.NotNull(target);
         }
 
         [Theory]

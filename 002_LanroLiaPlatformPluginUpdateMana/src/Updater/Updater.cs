@@ -387,17 +387,19 @@ internal class Updater
         {
             foreach (var originPackage in _configParamsDetails.Origins)
             {
-                // The list is rebuilt on every load; selected packages missing from the parser
+                // The list is rebuilt on every load and set once it is full, so readers outside the
+                // lock see the old list or the new one; selected packages missing from the parser
                 // output are left out, not added with empty versions.
-                originPackage.SelectedPackagesWithVersion = new List<PackageVersions>();
+                var packagesWithVersion = new List<PackageVersions>();
                 foreach (var packageName in originPackage.SelectedPackages)
                 {
                     var pckgVersion = versions.FirstOrDefault(x => x.PackageName == packageName);
                     if (pckgVersion != null)
                     {
-                        originPackage.SelectedPackagesWithVersion.Add(pckgVersion);
+                        packagesWithVersion.Add(pckgVersion);
                     }
                 }
+                originPackage.SelectedPackagesWithVersion = packagesWithVersion;
             }
         }
     }

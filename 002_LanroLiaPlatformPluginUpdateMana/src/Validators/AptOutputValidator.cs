@@ -42,7 +42,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager.Validators
 
             foreach (var repo in _repositories)
             {
-                Regex repoErrorRegex = new Regex(string.Format(AptUpdateRepoErrorTemplate, repo));
+                Regex repoErrorRegex = new Regex(string.Format(AptUpdateRepoErrorTemplate, Regex.Escape(repo)));
                 if (repoErrorRegex.Match(output).Success)
                 {
                     _logger.Error("apt update is failed for repositories " + repo);

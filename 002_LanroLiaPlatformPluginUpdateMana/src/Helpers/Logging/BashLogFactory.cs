@@ -45,6 +45,8 @@ public class BashLogFactory
             var logConfig = GetLogSettingsFromConfig(_config);
             _logger.Info($"Bash client log settings: {JsonSerializationHelper.ToJsonNew(logConfig)}");
 
+            // A section with EnableLogs alone takes the default path, level and rotation.
+            logConfig.Log ??= new BashClientLogSettings();
             var logRotate = logConfig.Log?.LogRotate;
             if (logRotate == null)
             {
