@@ -92,39 +92,39 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager
         /// </summary>
         private void ReInitializeSiteSettings(IPlatform platform, InterfaceProviderRestSettings settings)
         {
-            var siteConfig = platform.Parameters.AppConfig.GetSection("SiteSettings");
-            var networkSettings = siteConfig.GetSection("NetworkSettings");
+            var siteConfig = platform.Parameters.AppConfig.GetSection(SiteConfigConstants.SiteSettingsSection);
+            var networkSettings = siteConfig.GetSection(SiteConfigConstants.NetworkSettingsSection);
             if (networkSettings.Exists())
                 try
                 {
                     {
                         // A missing or zero port leaves the default in place, so zero can never be
                         // configured as a port. For example, API_port=0 keeps 9000.
-                        var value = networkSettings.GetValue<int?>("API_port");
+                        var value = networkSettings.GetValue<int?>(SiteConfigConstants.NetworkSettings.API_port);
                         if (value != null && value != 0) settings.API_port = (int) value;
                     }
                     {
-                        var value = networkSettings.GetValue<int?>("API_SSL_port");
+                        var value = networkSettings.GetValue<int?>(SiteConfigConstants.NetworkSettings.API_SSL_port);
                         if (value != null && value != 0) settings.API_SSL_port = (int) value;
                     }
                     // Unlike the ports, a missing flag reads as false and overwrites the default.
                     // UseLocalhost and AuthorizeLocalhost therefore end up false unless they are
                     // set explicitly.
-                    settings.UseLocalhost = networkSettings.GetValue<bool>("UseLocalhost");
-                    settings.AuthorizeLocalhost = networkSettings.GetValue<bool>("AuthorizeLocalhost");
+                    settings.UseLocalhost = networkSettings.GetValue<bool>(SiteConfigConstants.NetworkSettings.UseLocalhost);
+                    settings.AuthorizeLocalhost = networkSettings.GetValue<bool>(SiteConfigConstants.NetworkSettings.AuthorizeLocalhost);
 
-                    settings.UseHttps = networkSettings.GetValue<bool>("UseHttps");
+                    settings.UseHttps = networkSettings.GetValue<bool>(SiteConfigConstants.NetworkSettings.UseHttps);
                     // RedirectToHTTPS is honoured only when UseHttps is true. Otherwise it is
                     // forced to false, so plain HTTP never redirects to an SSL port that is not
                     // served.
                     if (settings.UseHttps)
-                        settings.RedirectToHTTPS = networkSettings.GetValue<bool>("RedirectToHTTPS");
+                        settings.RedirectToHTTPS = networkSettings.GetValue<bool>(SiteConfigConstants.NetworkSettings.RedirectToHTTPS);
                     else
                         settings.RedirectToHTTPS = false;
                 }
                 catch (Exception exp)
                 {
-                    ((IInterfaceProvider)this).Logger.Error($"Update settings error: {exp.Message}");
+                    Logger.Error($"Update settings error: {exp.Message}");
                 }
         }
 

@@ -42,16 +42,16 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager
             _settings = Singleton<UpdateManagerSharedDataProvider>.Instance.Settings;
             // Stub mode depends only on whether the platform parameter "InterfaceProviderStub"
             // exists. Its value is not read.
-            IsStubMode = _platform.Parameters.Exists("InterfaceProviderStub");
+            IsStubMode = _platform.Parameters.Exists(StartUpParams.InterfaceProviderStub);
         }
 
         /// <inheritdoc/>
         protected override void ConfigureDataServices(IServiceCollection services)
         {
-            _logger?.WithContext().Bind("InterfaceProviderStub", IsStubMode).Info("Configure data services");
+            _logger?.WithContext().Bind(StartUpParams.InterfaceProviderStub, IsStubMode).Info("Configure data services");
             // Authentication and the service host are registered the same way in both modes. The
             // service host always uses the stub implementation.
-            services.RegisterDataService<IAuthenticationService, LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distributed.AuthenticationService>()
+            services.RegisterDataService<IAuthenticationService, DataServices.Distributed.AuthenticationService>()
                     .RegisterDataService<IServiceHostService, DataServices.Stub.ServiceHostService>();
             // Register stub data services
             if(IsStubMode)
@@ -68,10 +68,10 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager
             {
                 // In live mode the same four interfaces resolve to the distributed
                 // implementations, so controllers do not depend on the mode.
-                services.RegisterDataService<ITaskService, LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distributed.TaskService>()
-                        .RegisterDataService<IEventService, LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distributed.EventService>()
-                        .RegisterDataService<IUIService, LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distributed.UIService>()
-                        .RegisterDataService<IUpdaterService, LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distributed.UpdaterService>();
+                services.RegisterDataService<ITaskService, DataServices.Distributed.TaskService>()
+                        .RegisterDataService<IEventService, DataServices.Distributed.EventService>()
+                        .RegisterDataService<IUIService, DataServices.Distributed.UIService>()
+                        .RegisterDataService<IUpdaterService, DataServices.Distributed.UpdaterService>();
             }
 
         }
