@@ -4,6 +4,7 @@ using LanroLia.Common.Command;
 using LanroLia.Common.ComponentModel.Plugin;
 using LanroLia.Common.ComponentModel.Plugin.Attributes;
 using LanroLia.Common.DTO;
+using LanroLia.Platform.Plugin.UpdateManager.DTO;
 using LanroLia.Platform.Plugin.UpdateManager.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
@@ -179,7 +180,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager
             base.Dispose(disposing);
         }
 
-        [PluginCommandHandler("GetPackages")]
+        [PluginCommandHandler(UpdateManagerCommandNames.GetPackages)]
         public DtoOperationResult GetPackages(ICommandExecutionContext context)
         {
             Logger.Info("Run GetPackages command");
@@ -206,7 +207,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager
             }
         }
 
-        [PluginCommandHandler("CheckPackages")]
+        [PluginCommandHandler(UpdateManagerCommandNames.CheckPackages)]
         public DtoOperationResult CheckPackages(ICommandExecutionContext context)
         {
             Logger.Info("Run CheckPackages command.");
@@ -251,7 +252,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager
             }
         }
 
-        [PluginCommandHandler("GetState")]
+        [PluginCommandHandler(UpdateManagerCommandNames.GetState)]
         public DtoOperationResult GetState(ICommandExecutionContext context)
         {
             Logger.Info("Run GetState command");
@@ -271,7 +272,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager
             }
         }
 
-        [PluginCommandHandler("GetProgress")]
+        [PluginCommandHandler(UpdateManagerCommandNames.GetProgress)]
         public DtoOperationResult GetProgress(ICommandExecutionContext context)
         {
             Logger.Info("Run GetProgress command");
@@ -291,7 +292,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager
             }
         }
 
-        [PluginCommandHandler("UpdatePackages")]
+        [PluginCommandHandler(UpdateManagerCommandNames.UpdatePackages)]
         public DtoOperationResult UpdatePackages(DtoUpdatePackagesSettings settings, ICommandExecutionContext context)
         {
             Logger.Info("Run UpdatePackages command");

@@ -3,6 +3,7 @@ using LanroLia.Common;
 using LanroLia.Common.Data.Model.Platform;
 using LanroLia.Common.InterfaceProvider.Rest.DataServices;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Components;
+using LanroLia.Platform.Plugin.UpdateManager.DTO;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Models.Models;
 
 namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distributed
@@ -50,7 +51,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
             // here except in the Done case.
             if (taskId is CheckPackagesTaskId or UpdatePackagesTaskId)
             {
-                var state = _updateManagerAdapter.ExecutePluginCommand<StateModel>("GetState");
+                var state = _updateManagerAdapter.ExecutePluginCommand<StateModel>(UpdateManagerCommandNames.GetState);
                 // The model always carries UpdatePackagesTaskId, even when the caller asked for
                 // CheckPackagesTaskId.
                 var task = new TaskModel(UpdatePackagesTaskId)
@@ -69,7 +70,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
                         break;
                     case UpdaterState.Updating:
                     {
-                        var progressModel = _updateManagerAdapter.ExecutePluginCommand<ProgressModel>("GetProgress");
+                        var progressModel = _updateManagerAdapter.ExecutePluginCommand<ProgressModel>(UpdateManagerCommandNames.GetProgress);
                         task.State = TaskModel.StateEnum.Running;
                         task.Progress.PercentComplete = progressModel.PercentComplete;
                         break;

@@ -3,6 +3,7 @@ using LanroLia.Common.Data.Model.Mapper;
 using LanroLia.Common.InterfaceProvider.Rest.DataServices;
 using LanroLia.Common.InterfaceProvider.Rest.Models;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Components;
+using LanroLia.Platform.Plugin.UpdateManager.DTO;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Models;
 using LanroLia.Platform.InterfaceProvider.UpdateManager.Models.Models;
 using LanroLia.Platform.Plugin.UpdateManager.DTO.Packages;
@@ -26,22 +27,22 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
 
         public UpdatePackageCollectionModel GetPackages()
         {
-            return _updateManagerAdapter.ExecutePluginCommand<UpdatePackageCollectionModel>("GetPackages");
+            return _updateManagerAdapter.ExecutePluginCommand<UpdatePackageCollectionModel>(UpdateManagerCommandNames.GetPackages);
         }
 
         public StateModel GetState()
         {
-            return _updateManagerAdapter.ExecutePluginCommand<StateModel>("GetState");
+            return _updateManagerAdapter.ExecutePluginCommand<StateModel>(UpdateManagerCommandNames.GetState);
         }
 
         public ProgressModel GetProgress()
         {
-            return _updateManagerAdapter.ExecutePluginCommand<ProgressModel>("GetProgress");
+            return _updateManagerAdapter.ExecutePluginCommand<ProgressModel>(UpdateManagerCommandNames.GetProgress);
         }
 
         public CommandResult CheckPackages()
         {
-            var commandResult = _updateManagerAdapter.ExecutePluginCommand("CheckPackages");
+            var commandResult = _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.CheckPackages);
 
             return commandResult;
         }
@@ -49,7 +50,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
         {
             // The settings model is mapped to the plugin DTO before sending; a missing mapping
             // fails here, before the plugin is called.
-            var commandResult = _updateManagerAdapter.ExecutePluginCommand("UpdatePackages",
+            var commandResult = _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.UpdatePackages,
                 Mapper.Map<DtoUpdatePackagesSettings>(updatePackagesSettingsModel));
             return commandResult;
         }
@@ -65,13 +66,13 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
         /// </summary>
         public AsyncResult CheckPackagesV1()
         {
-            _updateManagerAdapter.ExecutePluginCommand("CheckPackages");
+            _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.CheckPackages);
             return new AsyncResult(TaskService.CheckPackagesTaskId);
         }
 
         public AsyncResult UpdatePackagesV1(UpdatePackagesSettingsModel updatePackagesSettingsModel)
         {
-            _updateManagerAdapter.ExecutePluginCommand("UpdatePackages",
+            _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.UpdatePackages,
                 Mapper.Map<DtoUpdatePackagesSettings>(updatePackagesSettingsModel));
             // Returns the fixed update task id whatever the plugin command returned.
             return new AsyncResult(TaskService.UpdatePackagesTaskId);
