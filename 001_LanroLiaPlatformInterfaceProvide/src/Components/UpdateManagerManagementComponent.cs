@@ -22,7 +22,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Components
         {
             _taskManager = Platform?.GetTaskManager();
             _pluginService = Platform?.Services.GetService<LanroLia.Common.Services.IPluginsService>();
-            _pluginUid = _pluginService?.LookupPlugin("A2C21C60-AAAA-4482-BB6D-6C3F9E831AC2");
+            _pluginUid = _pluginService?.LookupPlugin(UpdateManagerInterfaceProvider.ProviderUid);
         }
         #endregion
     }

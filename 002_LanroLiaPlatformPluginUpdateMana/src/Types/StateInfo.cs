@@ -57,7 +57,7 @@ public class StateInfo
                 return new DtoStateInfo
                 {
                     State = DtoUpdaterState.Failed,
-                    ErrorMessage = "The update has been completed. The appliance reboot is triggered. Please close and reopen the page then try to login after a few minutes.",
+                    ErrorMessage = ErrorMessages.UPDATE_COMPLETED_REBOOT_TRIGGERED_ERROR_MSG,
                     RebootRequired = isRebootRequired
                 };
             }

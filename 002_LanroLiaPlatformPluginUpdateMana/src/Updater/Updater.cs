@@ -117,7 +117,7 @@ internal class Updater
         catch (Exception ex)
         {
             _logger.Error(ex.Message);
-            throw new Exception("Failed to update package info.");
+            throw new Exception(ErrorMessages.CHECK_PACKAGES_ERROR_MSG);
         }
     }
 
