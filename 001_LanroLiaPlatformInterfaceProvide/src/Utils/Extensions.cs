@@ -26,9 +26,9 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Utils
                   : Singleton<UpdateManagerSharedDataProvider>.Instance.Settings.API_port;
         }
 
-        public static AsyncResult ExecuteCommandAsync(this UpdateManagerManagementComponent updateManagerComponent, string PluginCommandName, params object[] ts)
+        public static AsyncResult ExecuteCommandAsync(this UpdateManagerManagementComponent updateManagerComponent, string pluginCommandName, params object[] args)
         {
-            TaskModel taskModel = updateManagerComponent.ExecutePluginCommandAsync(PluginCommandName, ts);
+            TaskModel taskModel = updateManagerComponent.ExecutePluginCommandAsync(pluginCommandName, args);
             // If the component returns no task model, the AsyncResult carries a null id.
             return new AsyncResult(taskModel?.Id);
         }

@@ -47,11 +47,11 @@ public class StateInfo
         
         lock (_syncObject)
         {
-            var oldState = UpdaterStateMapper.From(_updaterState);
+            var dtoState = UpdaterStateMapper.From(_updaterState);
 
             // While the migration file exists, Ready is reported as Failed with a reboot notice,
             // so the page tells the user to reload instead of showing a finished update.
-            if (File.Exists(MIGRATE_TO_PI_NAMES_FILE) && oldState == DtoUpdaterState.Ready)
+            if (File.Exists(MIGRATE_TO_PI_NAMES_FILE) && dtoState == DtoUpdaterState.Ready)
             {
                 _logger.Debug($"Special case for an update from 1.3 to 1.4. Return 'Failed' state with error message about reboot");
                 return new DtoStateInfo
@@ -64,7 +64,7 @@ public class StateInfo
             
             return new DtoStateInfo
             {
-                State = oldState,
+                State = dtoState,
                 ErrorMessage = _errorMessage,
                 RebootRequired = isRebootRequired
             };

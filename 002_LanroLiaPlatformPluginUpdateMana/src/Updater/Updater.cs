@@ -301,14 +301,14 @@ internal class Updater
                 _logger.Info($"New package {package?.PackageName}@{package?.AvailableVersion} is available.");
 
                 var dtoOriginPackage = UpdateHelper.GetDtoOriginPackage(updaterPackage);
-                foreach (var package2 in dtoOriginPackage.Packages)
+                foreach (var dtoPackage in dtoOriginPackage.Packages)
                 {
                     try
                     {
-                        _logger.Info($"Update package {package2.PackageName} to version {package2.AvailableVersion}");
+                        _logger.Info($"Update package {dtoPackage.PackageName} to version {dtoPackage.AvailableVersion}");
                         // The package name alone is passed, so the scheduler installs whatever
                         // version the host picks, not necessarily AvailableVersion.
-                        _hostComponent.InstallPackageByScheduler(package2.PackageName);
+                        _hostComponent.InstallPackageByScheduler(dtoPackage.PackageName);
 
                         // The post script runs once per package here, not once per origin as in
                         // UpdatePackages.
@@ -319,9 +319,9 @@ internal class Updater
                     }
                     catch (Exception ex)
                     {
-                        var errorMessage = $"Failed to update '{package2.PackageName}' to version '{package2.AvailableVersion}': '{ex.Message}'";
+                        var errorMessage = $"Failed to update '{dtoPackage.PackageName}' to version '{dtoPackage.AvailableVersion}': '{ex.Message}'";
                         _logger.Error(errorMessage);
-                        overallErrorMessage += $"Failed to update '{package2.PackageName}' to version '{package2.AvailableVersion}'.";
+                        overallErrorMessage += $"Failed to update '{dtoPackage.PackageName}' to version '{dtoPackage.AvailableVersion}'.";
                     }
                 }
                 if (string.IsNullOrEmpty(overallErrorMessage))
@@ -393,10 +393,10 @@ internal class Updater
                 var packagesWithVersion = new List<PackageVersions>();
                 foreach (var packageName in originPackage.SelectedPackages)
                 {
-                    var pckgVersion = versions.FirstOrDefault(x => x.PackageName == packageName);
-                    if (pckgVersion != null)
+                    var packageVersion = versions.FirstOrDefault(x => x.PackageName == packageName);
+                    if (packageVersion != null)
                     {
-                        packagesWithVersion.Add(pckgVersion);
+                        packagesWithVersion.Add(packageVersion);
                     }
                 }
                 originPackage.SelectedPackagesWithVersion = packagesWithVersion;

@@ -45,11 +45,11 @@ public class UpdaterManager : Singleton<UpdaterManager>, IUpdaterManager
 
     public void Initialize(IPlatform platform)
     {
-        var serviceDirectoryInfo = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory);
-        var configParam = GetConfigs(serviceDirectoryInfo);
+        var serviceDirectory = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory);
+        var configParam = GetConfigs(serviceDirectory);
         // The details file is read from <service dir>/<ProductId>/<ConfigId>.json, both values
         // coming from appsettings.json.
-        _configDetails = GetConfigDetails(serviceDirectoryInfo, configParam.ProductId, configParam.ConfigId);
+        _configDetails = GetConfigDetails(serviceDirectory, configParam.ProductId, configParam.ConfigId);
 
         _updater = new Updater(_configDetails);
 

@@ -162,10 +162,10 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Stub
 
         private string GetDownloadDirName()
         {
-            var dwnldDir = _downloadDestinationDirNamePrefix +
+            var downloadDirName = _downloadDestinationDirNamePrefix +
                            CryptoHelper.EncryptString(Guid.NewGuid().ToString(), CryptoHelper.RandomString(16), _downloadDestinationDirNamePrefix);
 
-            return dwnldDir.Replace('/', '1');
+            return downloadDirName.Replace('/', '1');
         }
 
         private string GetArchiveFileName()

@@ -34,12 +34,12 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Stub
             CreateAndRunFakeTask("Evacuate data from \"VDA3.domain.local\"");
         }
 
-        private void CreateAndRunFakeTask(string taskName, int minProgressStep = 3, int maxProgressStep = 7, int minWaitSeconds = 500, int maxWaitSeconds = 1500,
+        private void CreateAndRunFakeTask(string taskName, int minProgressStep = 3, int maxProgressStep = 7, int minWaitMilliseconds = 500, int maxWaitMilliseconds = 1500,
                                           TaskResultStatusEnum taskResult = TaskResultStatusEnum.Success, string errorMessage = null)
         {
             CommandExecutor.ExecuteCommandWithContextAsync(context =>
             {
-                Thread.Sleep(_rnd.Next(minWaitSeconds, maxWaitSeconds));
+                Thread.Sleep(_rnd.Next(minWaitMilliseconds, maxWaitMilliseconds));
 
                 var progressValue = 1;
 
@@ -51,7 +51,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Stub
 
                 while (progressValue < 100)
                 {
-                    Thread.Sleep(_rnd.Next(minWaitSeconds, maxWaitSeconds));
+                    Thread.Sleep(_rnd.Next(minWaitMilliseconds, maxWaitMilliseconds));
 
                     progressValue = Math.Min(progressValue + _rnd.Next(minProgressStep, maxProgressStep), 100);
 
