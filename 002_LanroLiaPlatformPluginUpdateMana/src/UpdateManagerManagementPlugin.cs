@@ -103,12 +103,12 @@ namespace LanroLia.Platform.Plugin.UpdateManager
         {
             if (configParamsDetails?.Origins == null)
             {
-                throw new global::System.IO.InvalidDataException("Invalid config settings, value cannon be null");
+                throw new System.IO.InvalidDataException("Invalid config settings, value cannon be null");
             }
 
             if (string.IsNullOrEmpty(configParamsDetails.NotificationUrl))
             {
-                throw new global::System.ArgumentNullException(nameof(configParamsDetails.NotificationUrl));
+                throw new ArgumentNullException(nameof(configParamsDetails.NotificationUrl));
             }
 
             foreach (var originPackage in configParamsDetails.Origins)

@@ -59,7 +59,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Controllers
                 var wasSet = _service.ChangeNetworkSettings(newSettings);
                 if (wasSet)
                 {
-                    var scheme = this.HttpContext.Request.Scheme.ToString();
+                    var scheme = this.HttpContext.Request.Scheme;
                     var port = this.HttpContext.Request.GetApiPort().ToString();
                     return Ok(newSettings.EnableDhcp ? "dhcp" : $"{scheme}://{newSettings.IpAddress}:{port}");
                 }

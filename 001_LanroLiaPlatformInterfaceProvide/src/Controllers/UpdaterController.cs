@@ -66,7 +66,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Controllers
         }
 
         /// <summary>
-        /// Uodate Packages.
+        /// Update Packages.
         /// </summary>
         [HttpPost("install")]
         [AuthorizeLocalhost]

@@ -6,7 +6,7 @@ using System.Net;
 
 namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Filters
 {
-    /// <summary>Sign is that requester is authenticated or localhost is authorized (if AuthorizeLoclahost).</summary>
+    /// <summary>Sign is that requester is authenticated or localhost is authorized (if AuthorizeLocalhost).</summary>
     public class AuthorizeLocalhostAttribute : ActionFilterAttribute
     {
         public override void OnActionExecuting(ActionExecutingContext context)

@@ -16,7 +16,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Utils
     public static class CommandExecutor
     {
         /// <summary>
-        /// Execute command represented by action in sage mode.
+        /// Execute command represented by action in safe mode.
         /// </summary>
         /// <param name="command">Command action.</param>
         /// <param name="commandName">Command name.</param>
@@ -52,7 +52,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Utils
         }
 
         /// <summary>
-        /// Execute command with context represented by actioon in safe mode.
+        /// Execute command with context represented by action in safe mode.
         /// </summary>
         /// <param name="command">Command action.</param>
         /// <param name="commandName">Command name.</param>
@@ -115,7 +115,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Utils
         }
         
         /// <summary>
-        /// Execute command with contex represented by function in safe mode.
+        /// Execute command with context represented by function in safe mode.
         /// </summary>
         /// <param name="command">Command function.</param>
         /// <param name="commandName">Command name.</param>

@@ -222,7 +222,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager.Updater
                     return;
                 }
 
-                if (UpdateHelper.NewVersionIsAvailable((originPackage)))
+                if (UpdateHelper.NewVersionIsAvailable(originPackage))
                 {
                     _logger.Info($"New version of Origin {autoUpdaterOrigin} is available and will be installed");
                     result = UpdateOriginPackage(autoUpdaterOrigin, originPackage);

@@ -166,7 +166,7 @@ internal class Updater
                     // Each package, plus the post script when present, is one equal step; 3
                     // packages and a script under a 30 share give 7.5 per step, truncated to 7
                     // when added.
-                    progressForPackage = progressForOrigins / (double)completeStepsCount;
+                    progressForPackage = progressForOrigins / completeStepsCount;
                 }
                 else
                 {

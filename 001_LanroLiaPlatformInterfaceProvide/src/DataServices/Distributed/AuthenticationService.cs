@@ -57,8 +57,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
 
         public async Task<string> RenewTokenAsync(string token)
         {
-            var result = await Task.FromResult(_authService.RenewJwt(token));
-            return result;
+            return await Task.FromResult(_authService.RenewJwt(token));
         }
         public bool Logout(string token)
         {

@@ -42,17 +42,14 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Distrib
 
         public CommandResult CheckPackages()
         {
-            var commandResult = _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.CheckPackages);
-
-            return commandResult;
+            return _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.CheckPackages);
         }
         public CommandResult UpdatePackages(UpdatePackagesSettingsModel updatePackagesSettingsModel)
         {
             // The settings model is mapped to the plugin DTO before sending; a missing mapping
             // fails here, before the plugin is called.
-            var commandResult = _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.UpdatePackages,
+            return _updateManagerAdapter.ExecutePluginCommand(UpdateManagerCommandNames.UpdatePackages,
                 Mapper.Map<DtoUpdatePackagesSettings>(updatePackagesSettingsModel));
-            return commandResult;
         }
 
         public UpdatePackageCollectionModel GetPackagesV1()

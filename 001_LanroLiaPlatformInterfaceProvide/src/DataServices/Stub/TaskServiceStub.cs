@@ -58,7 +58,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.DataServices.Stub
                     context.TaskProgress.Report(new CommandProgress((uint)progressValue));
                 }
 
-                context.TaskProgress.Report(new CommandProgress((uint)100, taskName + ". Finished successfully."));
+                context.TaskProgress.Report(new CommandProgress(100, taskName + ". Finished successfully."));
             }, taskName);
         }
 

@@ -47,7 +47,7 @@ public class BashLogFactory
 
             // A section with EnableLogs alone takes the default path, level and rotation.
             logConfig.Log ??= new BashClientLogSettings();
-            var logRotate = logConfig.Log?.LogRotate;
+            var logRotate = logConfig.Log.LogRotate;
             if (logRotate == null)
             {
                 _logger.Info("Log rotation parameters are not declared in the configuration. The default log rotation settings will be used.");
