@@ -140,7 +140,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager
             /// <summary>Default port for API https requests.</summary>
             public const int DefaultApiSslPort = 9001;
 
-            /// <summary>Provider company name.</summary>
+            /// <summary>Provider public name.</summary>
             public const string ProviderPublicName = "UpdateManager management Rest";
 
             /// <summary>Provider company name.</summary>

@@ -18,7 +18,7 @@ namespace LanroLia.Platform.InterfaceProvider.UpdateManager.Components
 
         #region ctor
         public UpdateManagerManagementComponent(IPlatform platform, IModelsMapper mapper = default)
-            : base($"{nameof(LanroLia) + "." +nameof(UpdateManager)}Plugin", platform, mapper)
+            : base($"{nameof(LanroLia)}.{nameof(UpdateManager)}Plugin", platform, mapper)
         {
             _taskManager = Platform?.GetTaskManager();
             _pluginService = Platform?.Services.GetService<LanroLia.Common.Services.IPluginsService>();

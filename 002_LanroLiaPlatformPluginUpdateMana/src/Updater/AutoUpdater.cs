@@ -50,7 +50,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager.Updater
                          + $"AutoUpdaterOrigins:{JsonSerializeHelper.FriendlySerialize(_autoUpdaterOrigins)}{Environment.NewLine}"
                          + $"NotificationUrl: {_notificationUrl}");
 
-            var firstTimeRun = false;
+            var firstRunCompleted = false;
 
             while (!_cancellationTokenSource.IsCancellationRequested)
             {
@@ -63,7 +63,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager.Updater
                 {
                     if (!IsTimeToUpdate(autoUpdaterOrigin.LastTimeCheckedUtc, autoUpdaterOrigin.CheckPeriodHours)) continue;
 
-                    CheckOriginUpdates(autoUpdaterOrigin, firstTimeRun, out var serviceWillBeRestarted);
+                    CheckOriginUpdates(autoUpdaterOrigin, firstRunCompleted, out var serviceWillBeRestarted);
 
                     if (!serviceWillBeRestarted) continue;
 
@@ -71,7 +71,7 @@ namespace LanroLia.Platform.Plugin.UpdateManager.Updater
                     break;
                 }
 
-                firstTimeRun = true;
+                firstRunCompleted = true;
 
                 var now = DateTime.UtcNow;
                 var nowTicks = now.Ticks;
@@ -133,14 +133,14 @@ namespace LanroLia.Platform.Plugin.UpdateManager.Updater
             }
         }
 
-        private void CheckOriginUpdates(AutoUpdaterOrigin origin, bool firstTimeRun, out bool serviceWillBeRestarted)
+        private void CheckOriginUpdates(AutoUpdaterOrigin origin, bool firstRunCompleted, out bool serviceWillBeRestarted)
         {
             serviceWillBeRestarted = false;
             try
             {
                 _logger.Info($"Start checking updates for Origin {origin}");
 
-                if (!origin.CheckForUpdatesOnStartup && !firstTimeRun) return;
+                if (!origin.CheckForUpdatesOnStartup && !firstRunCompleted) return;
 
                 var originPackage = _updaterManager.CheckPackages().FirstOrDefault(op => op.Id == origin.Id);
 
