@@ -308,17 +308,12 @@ namespace LanroLia.Platform.Plugin.UpdateManager
                         Logger.Info("Update is already running. Returning complete status.");
                         return DtoOperationResult.Complete(null);
                     }
-                    var checkPluginState = this.PluginIsNotReady();
+                    // Checking is refused too: a running check would set Ready when it ends, in the
+                    // middle of the install.
+                    var checkPluginState = this.PluginIsNotReady(UpdaterState.Checking);
                     if (checkPluginState != null)
                     {
                         return checkPluginState;
-                    }
-                    // A running check would set Ready when it ends, in the middle of the install.
-                    if (_stateInfo.UpdaterState == UpdaterState.Checking)
-                    {
-                        string message = $"Operation cannot be performed because the updater is in '{UpdaterState.Checking}' state.";
-                        this.Logger.Error(message);
-                        return DtoOperationResult.Failed(message);
                     }
 
                     _stateInfo.UpdateState(UpdaterState.Installing);
@@ -407,16 +402,17 @@ namespace LanroLia.Platform.Plugin.UpdateManager
         }
 
         /// <summary>
-        /// Returns a failed result to send back when the state is None, Initialization or
-        /// Installing, and null when the command may proceed.
+        /// Returns a failed result to send back when the state is None, Initialization,
+        /// Installing or the given alsoRefusedState, and null when the command may proceed.
         /// </summary>
-        private DtoOperationResult PluginIsNotReady()
+        private DtoOperationResult PluginIsNotReady(UpdaterState? alsoRefusedState = null)
         {
             var state = _stateInfo.UpdaterState;
             this.Logger.Debug($"Current Updater state: {state}");
             if (state == UpdaterState.None
                 || state == UpdaterState.Initialization
-                || state == UpdaterState.Installing)
+                || state == UpdaterState.Installing
+                || state == alsoRefusedState)
             {
                 string message = $"Operation cannot be performed because the updater is in '{state}' state.";
                 this.Logger.Error(message);
